@@ -1,0 +1,165 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace BrareVo.Utils
+{
+    public class GpxLoader
+    {
+        /// <summary>
+        /// Fixed en-US culture so coordinates like "55.75" parse with a dot whatever the machine
+        /// culture is.
+        /// </summary>
+        private static CultureInfo _enUS = new CultureInfo("en-US");
+
+        private static XDocument GetGpxDoc(string sFile)
+        {
+            XDocument xDocGpx = XDocument.Load(sFile);
+            return xDocGpx;
+        }
+
+        /// <summary>
+        /// Builds a text listing of the waypoints and then discards it; target gets only its
+        /// FileType set.
+        /// </summary>
+        public static void LoadGpxWaypoints(string sFile, GpsFile target)
+        {
+            target.FileType = FileType.Gpx;
+
+            XDocument xDocGpx = GetGpxDoc(sFile);
+            var gpx = GetGpxNameSpace();
+
+            // A wpt without "lat" or "lon" throws when the query is enumerated, not here.
+            var query = from waypoint in xDocGpx.Descendants(gpx + "wpt")
+                        select new
+                        {
+                            Latitude = waypoint.Attribute("lat").Value,
+                            Longitude = waypoint.Attribute("lon").Value,
+                            Elevation = waypoint.Element(gpx + "ele") != null ? waypoint.Element(gpx + "ele").Value : null,
+                            Name = waypoint.Element(gpx + "name") != null ? waypoint.Element(gpx + "name").Value : null,
+                            Dt = waypoint.Element(gpx + "cmt") != null ? waypoint.Element(gpx + "cmt").Value : null,
+                        };
+
+
+            var sb = new System.Text.StringBuilder();
+            foreach (var wptEle in query)
+            {
+                sb.Append(string.Format("Name:{0} Latitude:{1} Longitude:{2} Elevation:{3} Date:{4}\n",
+                    wptEle.Name, wptEle.Latitude, wptEle.Longitude, wptEle.Elevation, wptEle.Dt));
+            }
+        }
+
+        private static XNamespace GetGpxNameSpace()
+        {
+            return XNamespace.Get("http://www.topografix.com/GPX/1/1");
+        }
+
+        public static void LoadGpx(string sFile, GpsFile target)
+        {
+            target.FileType = FileType.Gpx;
+
+            // Falls back to no namespace, so GPX files without xmlns still match element names.
+            XNamespace gpx = XNamespace.None;
+            XDocument xDocGpx = GetGpxDoc(sFile);
+            XElement root = xDocGpx.Root;
+            XAttribute xmlns = root.Attribute("xmlns");
+            if (xmlns != null)
+            {
+                // The root's default namespace decides the element names, so GPX 1.0 and 1.1 files
+                // both resolve.
+                gpx = xmlns.Value;
+            }
+
+            // This bounds query is never enumerated, so file metadata does not set any Bound.
+            var query = from metadata in xDocGpx.Descendants(gpx + "metadata")
+                        select new
+                        {
+                            MaxLat = metadata.Element(gpx + "bounds") != null ? metadata.Element(gpx + "bounds").Attribute("maxlat").Value : null,
+                            MaxLon = metadata.Element(gpx + "bounds") != null ? metadata.Element(gpx + "bounds").Attribute("maxlon").Value : null,
+                            MinLat = metadata.Element(gpx + "bounds") != null ? metadata.Element(gpx + "bounds").Attribute("minlat").Value : null,
+                            MinLon = metadata.Element(gpx + "bounds") != null ? metadata.Element(gpx + "bounds").Attribute("minlon").Value : null,
+                        };
+
+            var query2 = from track in xDocGpx.Descendants(gpx + "trk")
+                         select new
+                             {
+                                 Name = track.Element(gpx + "name") != null ? track.Element(gpx + "name").Value : null,
+                                 Segs = from trackpoint in track.Descendants(gpx + "trkpt")
+                                        select new
+                                            {
+                                                Latitude = trackpoint.Attribute("lat").Value,
+                                                Longitude = trackpoint.Attribute("lon").Value,
+                                                Elevation = trackpoint.Element(gpx + "ele") != null ? trackpoint.Element(gpx + "ele").Value : null,
+                                                Time = trackpoint.Element(gpx + "time") != null ? trackpoint.Element(gpx + "time").Value : null,
+                                            }
+                             };
+
+            foreach (var trk in query2)
+            {
+                GeoTrack track = new GeoTrack();
+                track.Name = trk.Name;
+                GeoPoint pLast = null;
+                int counter = 0;
+                int counterSection = 0;
+                foreach (var trkpt in trk.Segs)
+                {
+                    // A point missing ele or time makes Parse throw on null; that point is dropped
+                    // silently and the loop goes on.
+                    try
+                    {
+                        GeoPoint p = new GeoPoint();
+                        p.Lon = double.Parse(trkpt.Longitude, _enUS);
+                        p.Lat = double.Parse(trkpt.Latitude, _enUS);
+                        p.Alt = double.Parse(trkpt.Elevation, _enUS);
+                        p.Time = DateTime.Parse(trkpt.Time, _enUS);
+
+                        track.Bound.Merge(p);
+
+                        p.Section = counterSection;
+
+                        // TrackBegin is never set for GPX points, so this reset and every Section
+                        // of 0 always hold here.
+                        if (p.TrackBegin)
+                        {
+                            pLast = null;
+                        }
+
+                        if (counter > 0 && !p.TrackBegin && pLast != null)
+                        {
+                            double distanceEx = NavUtils.CalcDistance(pLast.Lat, pLast.Lon, pLast.Alt, p.Lat, p.Lon, p.Alt);
+
+                            // Equal timestamps give deltaT 0; Speed then stays 0 instead of
+                            // dividing by zero.
+                            double deltaT = p.Time.Subtract(pLast.Time).TotalSeconds;
+                            if (deltaT != 0)
+                            {
+                                // Metres per second times 3.6 gives km/h; 100 m in 10 s is 36
+                                // km/h.
+                                p.Speed = (3.6 * distanceEx) / deltaT; // km/h
+                            }
+
+                            // Atan2(dLon, dLat) measures from north towards east in flat degrees,
+                            // ranging -180..180; due east gives 90.
+                            double headingE = Math.Atan2(p.Lon - pLast.Lon, p.Lat - pLast.Lat);
+                            headingE = (headingE * 180.0) / Math.PI;
+                            p.Direction = headingE;
+                        }
+
+                        track.Points.Add(p);
+                        pLast = p;
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+                    // Counter also advances for dropped points, so it counts points read, not
+                    // points kept.
+                    counter++;
+                }
+                target.Tracks.Add(track);
+            }
+
+        }
+    }
+}
