@@ -1150,16 +1150,15 @@ namespace BrareVo.NavEl
         {
             byte res = 0x00;
             int indexAfter = line.LastIndexOf("*");
-            if (line.StartsWith("$") || indexAfter == 0)
+            if (!line.StartsWith("$") || indexAfter < 0)
             {
                 // Something wrong
                 return res;
             }
 
-            int len = line.Length - 4;
-            for (int i = 1; i < len; i++)
+            for (int i = 1; i < indexAfter; i++)
             {
-                char ch = (char)line[i];
+                res ^= (byte)line[i];
             }
             return res;
         }
@@ -1167,6 +1166,11 @@ namespace BrareVo.NavEl
         public static bool CheckNMEACheckSum(string line)
         {
             bool res = false;
+            int indexAfter = line.LastIndexOf("*");
+            if (line.StartsWith("$") && indexAfter > 0 && indexAfter + 3 <= line.Length)
+            {
+                res = GetNMEACheckSum(line).ToString("X2").Equals(line.Substring(indexAfter + 1, 2), StringComparison.OrdinalIgnoreCase);
+            }
             return res;
         }
 

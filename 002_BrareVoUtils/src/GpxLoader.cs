@@ -20,8 +20,8 @@ namespace BrareVo.Utils
         }
 
         /// <summary>
-        /// Builds a text listing of the waypoints and then discards it; target gets only its
-        /// FileType set.
+        /// Adds each wpt of a GPX 1.1 file to target.Waypoints: lat, lon, ele where present, name,
+        /// and cmt as Desc.
         /// </summary>
         public static void LoadGpxWaypoints(string sFile, GpsFile target)
         {
@@ -41,12 +41,18 @@ namespace BrareVo.Utils
                             Dt = waypoint.Element(gpx + "cmt") != null ? waypoint.Element(gpx + "cmt").Value : null,
                         };
 
-
-            var sb = new System.Text.StringBuilder();
             foreach (var wptEle in query)
             {
-                sb.Append(string.Format("Name:{0} Latitude:{1} Longitude:{2} Elevation:{3} Date:{4}\n",
-                    wptEle.Name, wptEle.Latitude, wptEle.Longitude, wptEle.Elevation, wptEle.Dt));
+                GeoPoint p = new GeoPoint();
+                p.Lat = double.Parse(wptEle.Latitude, _enUS);
+                p.Lon = double.Parse(wptEle.Longitude, _enUS);
+                if (wptEle.Elevation != null)
+                {
+                    p.Alt = double.Parse(wptEle.Elevation, _enUS);
+                }
+                p.Name = wptEle.Name;
+                p.Desc = wptEle.Dt;
+                target.Waypoints.Add(p);
             }
         }
 

@@ -20,7 +20,7 @@ namespace BrareVo.Utils
         /// Code page 1251 is the default encoding for reading the log files.
         /// </summary>
         static Encoding _nmeaEncodingDefault = Encoding.GetEncoding(1251);
-        static NavType _firstNmeaPacket = NavType.GPRMC;
+        static NavType _firstNmeaPacket = NavType.nmeaGPRMC;
 
         #region LoadNmea
 
@@ -60,6 +60,7 @@ namespace BrareVo.Utils
                 }
                 lineNo++;
             }
+            ParseMultiplet(target, multiplet, true, false, null, out _, out _, out _);
         }
         
         #endregion // LoadNmea
@@ -71,7 +72,7 @@ namespace BrareVo.Utils
                 // Leading '>' and space characters are stripped before the line is parsed.
                 string _data = data.TrimStart(new char[] { '>', ' ' });
 
-                List<NavData> results = Nav.Parse(_data);
+                List<NavData> results = BrareVo.NavEl.Nav.Parse(_data);
                 foreach (NavData nd in results) {
                     if (nd != null && nd.IsValid) {
                         multiplet.Add(nd);
@@ -166,7 +167,7 @@ namespace BrareVo.Utils
                 double az = 0.0;
                 int axCt = 0;
                 for (int i = 1; i <= nextGroupIndex; ++i) {
-                    if (((NavData)multiplet[i]).navType == NavType.AXT) {
+                    if (((NavData)multiplet[i]).navType == NavType.Accelerometer) {
                         ax += ((NavData)multiplet[i]).AxisX;
                         ay += ((NavData)multiplet[i]).AxisY;
                         az += ((NavData)multiplet[i]).AxisZ;

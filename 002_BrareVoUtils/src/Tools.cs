@@ -41,24 +41,24 @@ namespace BrareVo.Utils
         }
 
         /// <summary>
-        /// Alpha, blue, green, red order with no zero padding, so a 0x0A channel yields "a" instead
-        /// of "0a".
+        /// Alpha, blue, green, red order, each channel as two lower-case hex digits, so a 0x0A
+        /// channel yields "0a".
         /// </summary>
         public static string GetABGRString(System.Drawing.Color color)
         {
-            string alpha = Convert.ToString(color.A, 16);
-            string blue = Convert.ToString(color.B, 16);
-            string green = Convert.ToString(color.G, 16);
-            string red = Convert.ToString(color.R, 16);
+            string alpha = color.A.ToString("x2");
+            string blue = color.B.ToString("x2");
+            string green = color.G.ToString("x2");
+            string red = color.R.ToString("x2");
             return "#" + alpha + blue + green + red;
         }
 
         public static string GetABGRString(System.Drawing.Color color, byte newAlpha)
         {
-            string alpha = Convert.ToString(newAlpha, 16);
-            string blue = Convert.ToString(color.B, 16);
-            string green = Convert.ToString(color.G, 16);
-            string red = Convert.ToString(color.R, 16);
+            string alpha = newAlpha.ToString("x2");
+            string blue = color.B.ToString("x2");
+            string green = color.G.ToString("x2");
+            string red = color.R.ToString("x2");
             return "#" + alpha + blue + green + red;
         }
 
@@ -97,6 +97,10 @@ namespace BrareVo.Utils
                     float tmpr = hue + 120f;
                     float tmpg = hue;
                     float tmpb = hue - 120f;
+                    if (tmpr > 360f)
+                    {
+                        tmpr -= 360f;
+                    }
                     if (tmpb < 0f)
                     {
                         tmpb += 360f;
