@@ -1166,10 +1166,9 @@ namespace BrareVo.NavEl
         public static bool CheckNMEACheckSum(string line)
         {
             bool res = false;
-            int indexAfter = line.LastIndexOf("*");
-            if (line.StartsWith("$") && indexAfter > 0 && indexAfter + 3 <= line.Length)
+            if (line.StartsWith("$"))
             {
-                res = GetNMEACheckSum(line).ToString("X2").Equals(line.Substring(indexAfter + 1, 2), StringComparison.OrdinalIgnoreCase);
+                res = GetNMEACheckSum(line).ToString("X2").Equals(line.Substring(line.LastIndexOf("*") + 1), StringComparison.OrdinalIgnoreCase);
             }
             return res;
         }
