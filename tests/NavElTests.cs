@@ -102,6 +102,11 @@ namespace BrareVo.Tests
             Assert.True(nd.GelixIO0);
             Assert.True(nd.GelixIO2);
             Assert.Equal(4.0, nd.GelixA4);
+
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            nd = Nav.Parse("$PGIO,1234,W,124,141225,100000,3,1F,1.5,2.5,3.5,4.5,0102,12.5,9*36")[0];
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal(12.5, nd.GelixLLS);
         }
 
         [Fact]

@@ -517,11 +517,10 @@ namespace BrareVo.NavEl
                     nav.GelixTS = wordsParts[11 + offset];
 
                     // The extra level field is read only when the part count is exactly 16. The
-                    // part count also includes the optional ID and checksum, and this parse uses
-                    // the current culture, not en-US.
+                    // part count also includes the optional ID and checksum.
                     if (wordsParts.Length == 16)
                     {
-                        nav.GelixLLS = double.Parse(wordsParts[12 + offset]);
+                        nav.GelixLLS = double.Parse(wordsParts[12 + offset], EnUsCi);
                     }
 
                     nav.IsValid = true;
