@@ -56,6 +56,11 @@ namespace BrareVo.Tests
             Assert.Equal(1.2, gga.HDOP);
             Assert.Equal(NavQuality.GPS, gga.Quality);
             Assert.Equal(-55.75, Nav.Parse(Gga.Replace(",N,", ",S,"))[0].Lat, 6);
+
+            NavData noFix = Assert.Single(Nav.Parse("$GPRMC,100000.000,V,,,,,,,141225,11.5,W*00"));
+            Assert.True(noFix.IsValid);
+            Assert.Equal(0, noFix.Direction);
+            Assert.Equal(-11.5, noFix.MagneticDeclination, 6);
         }
 
         [Fact]
@@ -77,6 +82,12 @@ namespace BrareVo.Tests
             Assert.False(nd.GelixIO1);
             Assert.Equal("0032", nd.GelixTS);
             Assert.Equal("", nd.GelixID);
+            Assert.Equal(NavQuality.GPS, nd.Quality);
+
+            // Zero latitude with precision bits set, and IO bits 1 and 3 as hex "0A".
+            nd = Nav.Parse("$x" + GelixHex.Substring(0, 16) + "A0000000" + GelixHex.Substring(24, 32) + "0A" + GelixHex.Substring(58) + "*00")[0];
+            Assert.Equal(NavQuality.Invalid, nd.Quality);
+            Assert.Equal(new[] { false, true, false, true }, new[] { nd.GelixIO0, nd.GelixIO1, nd.GelixIO2, nd.GelixIO3 });
         }
 
         [Fact]
@@ -94,14 +105,14 @@ namespace BrareVo.Tests
         public void Parse_PgioWithUnitId_ShiftsFields()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            NavData nd = Nav.Parse("$PGIO,4242,W,12,141225,100000,0101,0A,1.0,2.0,3.0,4.0,TS,0*00")[0];
+            NavData nd = Nav.Parse("$PGIO,4242,W,12,141225,100000,0110,0A,1.0,2.0,3.0,4.0,TS,7.5*00")[0];
             Assert.Equal("4242", nd.GelixID);
             Assert.Equal(GelixStartFlag.Watchdog, nd.GelixFlag);
             Assert.Equal(12, nd.GelixRecordID);
             Assert.Equal(10, nd.GelixAlarm);
-            Assert.True(nd.GelixIO0);
-            Assert.True(nd.GelixIO2);
+            Assert.Equal(new[] { false, true, true, false }, new[] { nd.GelixIO0, nd.GelixIO1, nd.GelixIO2, nd.GelixIO3 });
             Assert.Equal(4.0, nd.GelixA4);
+            Assert.Equal(7.5, nd.GelixLLS);
 
             CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
             nd = Nav.Parse("$PGIO,1234,W,124,141225,100000,3,1F,1.5,2.5,3.5,4.5,0102,12.5,9*36")[0];

@@ -20,13 +20,13 @@ namespace BrareVo.NavEl
 
         #region Freestyle parse methods
         /// <summary>
-        /// Reads data[0] before checking the length, so an empty array throws
-        /// IndexOutOfRangeException and null throws NullReferenceException.
+        /// Checks the length before reading data[0], so an empty array gives false; null throws
+        /// NullReferenceException.
         /// </summary>
         public static bool IsParseBinary(byte[] data)
         {
             bool res = false;
-            if (data[0] == _autoscanSign && data.Length >= 5)
+            if (data.Length >= 5 && data[0] == _autoscanSign)
             {
                 res = true;
             }
@@ -39,7 +39,7 @@ namespace BrareVo.NavEl
 
             NavData nd;
 
-            if (data[0] == _autoscanSign && data.Length >= 5)
+            if (data.Length >= 5 && data[0] == _autoscanSign)
             {
                 // Any byte array that starts with 0x01 and has at least 5 bytes is taken to be
                 // Autoscan. The result is always exactly one record, and it may be invalid with
@@ -361,13 +361,14 @@ namespace BrareVo.NavEl
                     // 7 - Speed over the ground in knots
                     // 8 - Track angle in degrees True
                     nav.Speed = ParseNMEASpeedToMetric(wordsParts[7], "K");
-                    nav.Direction = double.Parse(wordsParts[8], EnUsCi);
+                    // A stationary or no-fix receiver leaves the track angle empty; it then stays 0.
+                    nav.Direction = "".Equals(wordsParts[8]) ? 0 : double.Parse(wordsParts[8], EnUsCi);
 
 
-                    // Fields 10 and 11 are magnetic variation and its E/W letter. They go through
-                    // the lat/lon converter, so the value is read as degrees and minutes, and "W"
-                    // makes it negative.
-                    nav.MagneticDeclination = ConvertNMEALatLonToDouble(wordsParts[10], wordsParts[11]);
+                    // Fields 10 and 11 are magnetic variation in degrees and its E/W letter. An
+                    // empty value gives 0, and "W" makes it negative.
+                    double.TryParse(wordsParts[10], NumberStyles.Float, EnUsCi, out double magneticVariation);
+                    nav.MagneticDeclination = wordsParts[11].StartsWith("W") ? -magneticVariation : magneticVariation;
 
                     nav.IsValid = true;
                     lRes.Add(nav);
@@ -502,10 +503,10 @@ namespace BrareVo.NavEl
 
                     string binStr = wordsParts[5 + offset];
                     // Decode binstring
-                    nav.GelixIO0 = GetGelixIOState(binStr, 0);
-                    nav.GelixIO1 = GetGelixIOState(binStr, 1);
-                    nav.GelixIO2 = GetGelixIOState(binStr, 2);
-                    nav.GelixIO3 = GetGelixIOState(binStr, 3);
+                    nav.GelixIO0 = GetGelixIOState(binStr, 0, 2);
+                    nav.GelixIO1 = GetGelixIOState(binStr, 1, 2);
+                    nav.GelixIO2 = GetGelixIOState(binStr, 2, 2);
+                    nav.GelixIO3 = GetGelixIOState(binStr, 3, 2);
 
                     nav.GelixAlarm = int.Parse(wordsParts[6 + offset], System.Globalization.NumberStyles.HexNumber);
 
@@ -516,9 +517,9 @@ namespace BrareVo.NavEl
 
                     nav.GelixTS = wordsParts[11 + offset];
 
-                    // The extra level field is read only when the part count is exactly 16. The
-                    // part count also includes the optional ID and checksum.
-                    if (wordsParts.Length == 16)
+                    // The level field follows TS. The part count also includes the optional ID and
+                    // the checksum, so the level is there when the count passes 13 + offset.
+                    if (wordsParts.Length > 13 + offset)
                     {
                         nav.GelixLLS = double.Parse(wordsParts[12 + offset], EnUsCi);
                     }
@@ -851,6 +852,9 @@ namespace BrareVo.NavEl
             }
             else
             {
+                // Set before the zero-coordinate checks below, so the Invalid quality they set
+                // stands.
+                nav.Quality = NavQuality.GPS;
                 string sLat = lat29.ToString();
                 string sLng = lng29.ToString();
                 if (lat29 > 0)
@@ -875,9 +879,6 @@ namespace BrareVo.NavEl
                 }
                 nav.Lat = ConvertNMEALatLonToDouble(sLat, "N");
                 nav.Lng = ConvertNMEALatLonToDouble(sLng, "E");
-                // Set after the zero-coordinate checks above, so GPS overwrites the Invalid
-                // quality they set.
-                nav.Quality = NavQuality.GPS;
 
             }
 
@@ -958,12 +959,11 @@ namespace BrareVo.NavEl
 
 
             string ioStr = data.Substring(offset + 56, 2);
-            // The two hex characters are parsed as a decimal number, not as hex. Non-digit input
-            // makes every IO flag false.
-            nav.GelixIO0 = GetGelixIOState(ioStr, 0);
-            nav.GelixIO1 = GetGelixIOState(ioStr, 1);
-            nav.GelixIO2 = GetGelixIOState(ioStr, 2);
-            nav.GelixIO3 = GetGelixIOState(ioStr, 3);
+            // The two characters are read as hex. Invalid input makes every IO flag false.
+            nav.GelixIO0 = GetGelixIOState(ioStr, 0, 16);
+            nav.GelixIO1 = GetGelixIOState(ioStr, 1, 16);
+            nav.GelixIO2 = GetGelixIOState(ioStr, 2, 16);
+            nav.GelixIO3 = GetGelixIOState(ioStr, 3, 16);
 #endregion
 
             string analogStr = data.Substring(offset + 58, 10);
@@ -1078,7 +1078,8 @@ namespace BrareVo.NavEl
             }
 
 
-            double res = double.Parse(speed, enUsCi);
+            // An empty speed field, as a no-fix receiver sends it, gives 0.
+            double res = "".Equals(speed) ? 0 : double.Parse(speed, enUsCi);
             return res * multiplayer;
         }
 
@@ -1172,13 +1173,13 @@ namespace BrareVo.NavEl
             return res;
         }
 
-        private static bool GetGelixIOState(string gelixIO, int bitPosition)
+        private static bool GetGelixIOState(string gelixIO, int bitPosition, int fromBase)
         {
             try
             {
-                // Parses the text as a decimal number and tests the given bit of it. Any parse
-                // failure gives false.
-                int res = Int16.Parse(gelixIO);
+                // Parses the text as a number in fromBase (2 or 16) and tests the given bit of it.
+                // Any parse failure gives false.
+                int res = Convert.ToInt16(gelixIO, fromBase);
                 res = (res >> bitPosition);
                 return ((res & 0x01) == 0) ? false : true;
             }
