@@ -69,7 +69,9 @@ namespace BrareVo.Tests
 
             GeoTrack drive = Assert.Single(files[2].Tracks);
             Assert.Equal("Drive", drive.Name);
-            Assert.Equal(2, drive.Points.Count);
+            Assert.Equal(3, drive.Points.Count);
+            Assert.Equal(0, drive.Points[2].Alt);
+            Assert.Equal(55.76, files[2].Bound.North);
             Assert.Equal(new DateTime(2025, 12, 14, 10, 0, 10), drive.Points[1].Time.ToUniversalTime());
             Assert.InRange(drive.Points[1].Speed, 22, 23.5);
             Assert.Equal(90, drive.Points[1].Direction, 6);

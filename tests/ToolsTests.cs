@@ -52,6 +52,8 @@ namespace BrareVo.Tests
             Assert.Equal(Color.FromArgb(0, 255, 0), Tools.GetFadingColor(0, 120, false, red, 25, 10, 20));
             Assert.Equal(Color.FromArgb(0, 0, 255), Tools.GetFadingColor(240, 240, false, red, 0, 0, 1));
             Assert.Equal(Color.FromArgb(255, 0, 255), Tools.GetFadingColor(300, 300, false, red, 0, 0, 1));
+            Assert.Equal(Color.FromArgb(127, 0, 255), Tools.GetFadingColor(270, 270, false, red, 0, 0, 1));
+            Assert.Equal(Color.FromArgb(255, 0, 0), Tools.GetFadingColor(0, 120, false, red, 10, 10, 10));
             Assert.Equal(Color.FromArgb(127, 127, 127), Tools.GetFadingColor(1, 0, true, red, 10, 0, 10));
         }
 
@@ -92,6 +94,7 @@ namespace BrareVo.Tests
             Assert.Equal("", "".NotEmptyFormat("{0}-{1}", "b"));
             Assert.Equal("a b c d e", "a'b\"c\nd\re".ToJScriptSafe());
             Assert.Equal("", ((string)null).ToJScriptSafe());
+            Assert.Equal(@"C:\\dir\\", @"C:\dir\".ToJScriptSafe());
             Assert.Equal("05 January 2000 03:30", new DateTime(2000, 1, 5, 15, 30, 0, DateTimeKind.Local).ToRusString());
             Assert.StartsWith("Сегодня, ", DateTime.UtcNow.ToRusString());
             Assert.Equal("1.5", 1.5.ToEnString());

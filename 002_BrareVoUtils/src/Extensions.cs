@@ -30,8 +30,8 @@ namespace BrareVo.Utils
         }
 
         /// <summary>
-        /// Turns newlines, bell and quotes into spaces so the text can sit inside a quoted script
-        /// string.
+        /// Doubles backslashes and turns newlines, bell and quotes into spaces so the text can sit
+        /// inside a quoted script string.
         /// </summary>
         public static string ToJScriptSafe(this String unsafeString)
         {
@@ -41,6 +41,7 @@ namespace BrareVo.Utils
             }
 
             String safeString = unsafeString;
+            safeString = safeString.Replace("\\", "\\\\");
             safeString = safeString.Replace("\n", " ");
             safeString = safeString.Replace("\a", " ");
             safeString = safeString.Replace("\r", " ");

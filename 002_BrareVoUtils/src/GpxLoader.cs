@@ -98,6 +98,7 @@ namespace BrareVo.Utils
                                                 Longitude = trackpoint.Attribute("lon").Value,
                                                 Elevation = trackpoint.Element(gpx + "ele") != null ? trackpoint.Element(gpx + "ele").Value : null,
                                                 Time = trackpoint.Element(gpx + "time") != null ? trackpoint.Element(gpx + "time").Value : null,
+                                                TrackBegin = trackpoint == trackpoint.Parent.Element(gpx + "trkpt"),
                                             }
                              };
 
@@ -110,22 +111,33 @@ namespace BrareVo.Utils
                 int counterSection = 0;
                 foreach (var trkpt in trk.Segs)
                 {
-                    // A point missing ele or time makes Parse throw on null; that point is dropped
-                    // silently and the loop goes on.
+                    // A point missing ele or time keeps 0 or its default time; a point that fails to
+                    // parse is dropped silently and the loop goes on.
                     try
                     {
                         GeoPoint p = new GeoPoint();
                         p.Lon = double.Parse(trkpt.Longitude, _enUS);
                         p.Lat = double.Parse(trkpt.Latitude, _enUS);
-                        p.Alt = double.Parse(trkpt.Elevation, _enUS);
-                        p.Time = DateTime.Parse(trkpt.Time, _enUS);
+                        if (trkpt.Elevation != null)
+                        {
+                            p.Alt = double.Parse(trkpt.Elevation, _enUS);
+                        }
+                        if (trkpt.Time != null)
+                        {
+                            p.Time = DateTime.Parse(trkpt.Time, _enUS);
+                        }
 
                         track.Bound.Merge(p);
 
+                        // The first point of each trkseg begins a segment; a later one opens a new
+                        // section, as in PLT files.
+                        p.TrackBegin = trkpt.TrackBegin;
+                        if (p.TrackBegin && counter > 0)
+                        {
+                            counterSection++;
+                        }
                         p.Section = counterSection;
 
-                        // TrackBegin is never set for GPX points, so this reset and every Section
-                        // of 0 always hold here.
                         if (p.TrackBegin)
                         {
                             pLast = null;
@@ -163,6 +175,7 @@ namespace BrareVo.Utils
                     // points kept.
                     counter++;
                 }
+                target.Bound.Merge(track.Bound);
                 target.Tracks.Add(track);
             }
 

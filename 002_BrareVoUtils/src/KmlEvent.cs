@@ -23,7 +23,7 @@ namespace BrareVo.Utils
         {
             get
             {
-                return _trackCoordinates.ToString();
+                return _trackCoordinates != null ? _trackCoordinates.ToString() : "";
             }
         }
 
@@ -43,8 +43,8 @@ namespace BrareVo.Utils
             DurationString = Tools.GetDuration(Duration);
         }
         /// <summary>
-        /// After Clear the builder is null, so AppendToTrack does nothing until Start creates a new
-        /// builder.
+        /// After Clear the builder is null, so AppendToTrack does nothing and TrackCoordinates is
+        /// empty until Start creates a new builder.
         /// </summary>
         public void Clear()
         {

@@ -25,8 +25,8 @@ namespace BrareVo.Utils
         #region LoadNmea
 
         /// <summary>
-        /// Read errors are caught and not thrown, so a failed file gives a target with no points or
-        /// only some points.
+        /// Read errors are caught and not thrown; a failed file gives a target with no points or
+        /// only some points, and the error in its Description.
         /// </summary>
         public static void LoadNmea(string fileName, GpsFile target)
         {
@@ -37,6 +37,7 @@ namespace BrareVo.Utils
             } catch (Exception ex) {
                 // ошибка чтения файла ex.Message
                 string message = target.Name + ": " + ex.Message;
+                target.Description = message;
             }
         }
 

@@ -12,11 +12,12 @@ namespace BrareVo.Utils
         /// </summary>
         public static System.Drawing.Color GetFadingColor(float beginValue, float endValue, bool saturation, System.Drawing.Color baseColor, double x, double x1, double x2)
         {
-            // Division by zero when x1 equals x2; float then gives infinity or NaN for value.
+            // Division by zero when x1 equals x2; x at or below x1 then takes beginValue, so the
+            // infinity or NaN is never used.
             float k_max = (endValue - beginValue) / (float)(x2 - x1);
             float b_max = beginValue;
             float value = k_max * (float)(x - x1) + b_max;
-            if (x < x1)
+            if (x <= x1)
             {
                 value = beginValue;
             }
@@ -109,7 +110,11 @@ namespace BrareVo.Utils
                     b = colorItem;
                     g = colorItem;
                     r = colorItem;
-                    if (tmpr < 180f)
+                    if (tmpr < 60f)
+                    {
+                        r += (tmp1 - tmp2) * tmpr / 60f;
+                    }
+                    else if (tmpr < 180f)
                     {
                         r = tmp1;
                     }
