@@ -80,12 +80,12 @@ namespace BrareVo.NavEl
             iDataLen = value & 0x3fff;
 
             // now delete 3 bytes of head
-            iLen = 3;
+            iLen = _autoscanHeadLenght;
 
             bool badTag = false;
             // Each tag advances iLen by a fixed size that counts the tag byte itself. A tag whose
             // size is unknown cannot be skipped, so any such tag stops the walk.
-            while (iLen < (3 + iDataLen))
+            while (iLen < (_autoscanHeadLenght + iDataLen))
             {
                 // This check comes before data[iLen] is read. A declared length longer than the
                 // buffer ends the walk here and does not throw.
@@ -95,7 +95,7 @@ namespace BrareVo.NavEl
                     nd.error = "Bad length: " + iDataLen;
                     break;
                 }
-                byte tag = (byte)data[iLen];
+                byte tag = data[iLen];
 				switch (tag)
                 {
                     case 1:			/* 1 INT8 */
@@ -796,7 +796,7 @@ namespace BrareVo.NavEl
             // Building date and time
             int NRdate = date1 & 0x1F;
             int NRmonth = (date1 >> 5) & 0x0F;
-            int NRyear = (int)(2000 + ((date1 >> 9) & 0x1F));
+            int NRyear = 2000 + ((date1 >> 9) & 0x1F);
             // Check record buffering
             if ((date1 & 0x4000) > 0)
             {
@@ -830,7 +830,7 @@ namespace BrareVo.NavEl
                     // Example: 45296 seconds gives 12:34:56.
                     h = (int)((time1) / 3600.0);
                     m = (int)((time1 - (3600 * h)) / 60.0);
-                    s = (int)((time1 - 3600 * h - 60 * m));
+                    s = time1 - 3600 * h - 60 * m;
                     timeStr = h.ToString("00") + m.ToString("00") + s.ToString("00");
                     break;
             }
@@ -883,11 +883,11 @@ namespace BrareVo.NavEl
             }
 
 
-            string satsAlram = data.Substring(offset + 34, 2);
-            int copied = int.Parse(satsAlram, System.Globalization.NumberStyles.HexNumber);
+            string satsAlarmStr = data.Substring(offset + 34, 2);
+            int satsAlarmInt = int.Parse(satsAlarmStr, System.Globalization.NumberStyles.HexNumber);
             // The low nibble is the satellite count and the high nibble is the alarm bits.
-            nav.SatellitesInUse = copied & 0x0F;
-            nav.GelixAlarm = (copied >> 4) & 0x0F;
+            nav.SatellitesInUse = satsAlarmInt & 0x0F;
+            nav.GelixAlarm = (satsAlarmInt >> 4) & 0x0F;
 
             // Offset 36 is skipped. Speed, direction, altitude and HMET share one encoding: bit 15
             // is the sign, bit 14 scales by 0.1, and bits 0..13 are the magnitude. Speed is in
@@ -1039,16 +1039,14 @@ namespace BrareVo.NavEl
             }
 
 
-            CultureInfo enUsCi = new CultureInfo("en-US");
-            double sum1 = double.Parse(grads, enUsCi);
-            double sum2 = double.Parse(minutes, enUsCi);
+            double sum1 = double.Parse(grads, EnUsCi);
+            double sum2 = double.Parse(minutes, EnUsCi);
             res = sum1 + sum2 / 60;
             return (res * multiplayer);
         }
 
         private static double ParseNMEAAltToMetric(string alt, string wordsPart)
         {
-            CultureInfo enUsCi = new CultureInfo("en-US");
             double multiplayer = 1;
             if (wordsPart.StartsWith("F"))
             {
@@ -1060,13 +1058,12 @@ namespace BrareVo.NavEl
             }
 
 
-            double res = double.Parse(alt, enUsCi);
+            double res = double.Parse(alt, EnUsCi);
             return res * multiplayer;
         }
 
         private static double ParseNMEASpeedToMetric(string speed, string wordsPart)
         {
-            CultureInfo enUsCi = new CultureInfo("en-US");
             double multiplayer = 1;
             if (wordsPart.StartsWith("K"))
             {
@@ -1079,7 +1076,7 @@ namespace BrareVo.NavEl
 
 
             // An empty speed field, as a no-fix receiver sends it, gives 0.
-            double res = "".Equals(speed) ? 0 : double.Parse(speed, enUsCi);
+            double res = "".Equals(speed) ? 0 : double.Parse(speed, EnUsCi);
             return res * multiplayer;
         }
 
