@@ -15,8 +15,7 @@ namespace BrareVo.Utils
 
         private static XDocument GetGpxDoc(string sFile)
         {
-            XDocument xDocGpx = XDocument.Load(sFile);
-            return xDocGpx;
+            return XDocument.Load(sFile);
         }
 
         /// <summary>

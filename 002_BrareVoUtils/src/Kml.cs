@@ -230,10 +230,9 @@ namespace BrareVo.Utils
         public static string GetRegionAsString(GeoRegion region, double minAltitude, double maxAltitude,
             double minLodPixels, double maxLodPixels, double minFadeExtent, double maxFadeExtent)
         {
-            Encoding myEncoding = _utf8;
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                XmlTextWriter writer = new XmlTextWriter(memoryStream, myEncoding);
+                XmlTextWriter writer = new XmlTextWriter(memoryStream, _utf8);
                 WriteRegion(writer, region, minAltitude, maxAltitude, minLodPixels, maxLodPixels, minFadeExtent, maxFadeExtent);
                 writer.Flush();
                 memoryStream.Position = 0;
@@ -383,10 +382,9 @@ namespace BrareVo.Utils
         public static string GetTrackPlacemarkAsString(bool withTimeStamp, DateTime timeBegin, DateTime timeEnd,
             string coordinates, string styleUrl, string color, TimeSpan utcOffset, AltitudeMode altitudeMode)
         {
-            Encoding myEncoding = _utf8;
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                XmlTextWriter xmlWriter = new XmlTextWriter(memoryStream, myEncoding);
+                XmlTextWriter xmlWriter = new XmlTextWriter(memoryStream, _utf8);
                 WriteTrackPlacemark(xmlWriter, null, null, -1, true,
                     withTimeStamp, timeBegin, timeEnd, coordinates, styleUrl, color, utcOffset, altitudeMode, false);
                 xmlWriter.Flush();

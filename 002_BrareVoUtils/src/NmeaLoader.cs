@@ -158,8 +158,7 @@ namespace BrareVo.Utils
             // В его состав входят все прочитанные пакеты ДО ПЕРВОГО RMC включительно
 
             // Выбираем данные в 0-ом элементе multiplet и записываем в курсор.
-            NavData nd = (NavData)multiplet[0];
-            NavData cursor = nd;
+            NavData cursor = (NavData)multiplet[0];
             
             // парсим данные 1...nextGroupIndex записываем данные в курсор.
             if (nextGroupIndex > 0) {

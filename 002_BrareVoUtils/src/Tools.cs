@@ -75,10 +75,7 @@ namespace BrareVo.Utils
             {
                 if (saturation == 0f)
                 {
-                    float colorItem = brightness;
-                    b = colorItem;
-                    g = colorItem;
-                    r = colorItem;
+                    r = g = b = brightness;
                 }
                 else
                 {
@@ -106,10 +103,7 @@ namespace BrareVo.Utils
                     {
                         tmpb += 360f;
                     }
-                    float colorItem = tmp2;
-                    b = colorItem;
-                    g = colorItem;
-                    r = colorItem;
+                    r = g = b = tmp2;
                     if (tmpr < 60f)
                     {
                         r += (tmp1 - tmp2) * tmpr / 60f;

@@ -31,8 +31,7 @@ namespace BrareVo.WpfUtils
                 byte r = Convert.ToByte(argbColor.Substring(cstart + 0, 2), 16);
                 byte g = Convert.ToByte(argbColor.Substring(cstart + 2, 2), 16);
                 byte b = Convert.ToByte(argbColor.Substring(cstart + 4, 2), 16);
-                System.Windows.Media.Color colorNew = System.Windows.Media.Color.FromArgb(alpha, r, g, b);
-                color = colorNew;
+                color = System.Windows.Media.Color.FromArgb(alpha, r, g, b);
             }
             catch
             {
@@ -60,8 +59,7 @@ namespace BrareVo.WpfUtils
                 byte r = Convert.ToByte(argbColor.Substring(cstart + 0, 2), 16);
                 byte g = Convert.ToByte(argbColor.Substring(cstart + 2, 2), 16);
                 byte b = Convert.ToByte(argbColor.Substring(cstart + 4, 2), 16);
-                System.Windows.Media.Color colorNew = System.Windows.Media.Color.FromArgb(alpha, r, g, b);
-                color = colorNew;
+                color = System.Windows.Media.Color.FromArgb(alpha, r, g, b);
             }
             catch
             {
