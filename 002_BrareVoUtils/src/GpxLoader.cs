@@ -37,7 +37,7 @@ namespace BrareVo.Utils
                             Longitude = waypoint.Attribute("lon").Value,
                             Elevation = waypoint.Element(gpx + "ele") != null ? waypoint.Element(gpx + "ele").Value : null,
                             Name = waypoint.Element(gpx + "name") != null ? waypoint.Element(gpx + "name").Value : null,
-                            Dt = waypoint.Element(gpx + "cmt") != null ? waypoint.Element(gpx + "cmt").Value : null,
+                            Comment = waypoint.Element(gpx + "cmt") != null ? waypoint.Element(gpx + "cmt").Value : null,
                         };
 
             foreach (var wptEle in query)
@@ -50,7 +50,7 @@ namespace BrareVo.Utils
                     p.Alt = double.Parse(wptEle.Elevation, _enUS);
                 }
                 p.Name = wptEle.Name;
-                p.Desc = wptEle.Dt;
+                p.Desc = wptEle.Comment;
                 target.Waypoints.Add(p);
             }
         }
@@ -86,7 +86,7 @@ namespace BrareVo.Utils
                             MinLon = metadata.Element(gpx + "bounds") != null ? metadata.Element(gpx + "bounds").Attribute("minlon").Value : null,
                         };
 
-            var query2 = from track in xDocGpx.Descendants(gpx + "trk")
+            var tracks = from track in xDocGpx.Descendants(gpx + "trk")
                          select new
                              {
                                  Name = track.Element(gpx + "name") != null ? track.Element(gpx + "name").Value : null,
@@ -101,7 +101,7 @@ namespace BrareVo.Utils
                                             }
                              };
 
-            foreach (var trk in query2)
+            foreach (var trk in tracks)
             {
                 GeoTrack track = new GeoTrack();
                 track.Name = trk.Name;

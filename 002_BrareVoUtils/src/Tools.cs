@@ -185,23 +185,23 @@ namespace BrareVo.Utils
         public static string GetMinutesString(int m)
         {
             string result = "";
-            int seconds1 = m % 10;
-            int seconds2 = m % 100;
-            if (seconds2 == 0)
+            int minutes1 = m % 10;
+            int minutes2 = m % 100;
+            if (minutes2 == 0)
             {
-                seconds2 = m;
+                minutes2 = m;
             }
-            if (seconds1 == 1)
+            if (minutes1 == 1)
             {
-                if (seconds2 < 11 || seconds2 > 19)
+                if (minutes2 < 11 || minutes2 > 19)
                 {
                     result = "минуту";
                     return m + " " + result;
                 }
             }
-            if (seconds1 >= 2 && seconds1 <= 4)
+            if (minutes1 >= 2 && minutes1 <= 4)
             {
-                if (seconds2 < 11 || seconds2 > 19)
+                if (minutes2 < 11 || minutes2 > 19)
                 {
                     result = "минуты";
                     return m + " " + result;
@@ -214,23 +214,23 @@ namespace BrareVo.Utils
         public static string GetHoursString(int h)
         {
             string result = "";
-            int seconds1 = h % 10;
-            int seconds2 = h % 100;
-            if (seconds2 == 0)
+            int hours1 = h % 10;
+            int hours2 = h % 100;
+            if (hours2 == 0)
             {
-                seconds2 = h;
+                hours2 = h;
             }
-            if (seconds1 == 1)
+            if (hours1 == 1)
             {
-                if (seconds2 < 11 || seconds2 > 19)
+                if (hours2 < 11 || hours2 > 19)
                 {
                     result = "час";
                     return h + " " + result;
                 }
             }
-            if (seconds1 >= 2 && seconds1 <= 4)
+            if (hours1 >= 2 && hours1 <= 4)
             {
-                if (seconds2 < 11 || seconds2 > 19)
+                if (hours2 < 11 || hours2 > 19)
                 {
                     result = "часа";
                     return h + " " + result;
@@ -247,15 +247,15 @@ namespace BrareVo.Utils
         public static string GetSutkiString(int d)
         {
             string result = "";
-            int seconds1 = d % 10;
-            int seconds2 = d % 100;
-            if (seconds2 == 0)
+            int days1 = d % 10;
+            int days2 = d % 100;
+            if (days2 == 0)
             {
-                seconds2 = d;
+                days2 = d;
             }
-            if (seconds1 == 1)
+            if (days1 == 1)
             {
-                if (seconds2 < 11 || seconds2 > 19)
+                if (days2 < 11 || days2 > 19)
                 {
                     result = "сутки";
                     return d + " " + result;
@@ -301,9 +301,9 @@ namespace BrareVo.Utils
             var result = new List<Point>();
             double dX = p2.X - p1.X;
             double dY = p2.Y - p1.Y;
-            double dx = Math.Sqrt(dY * dY + dX * dX);
+            double length = Math.Sqrt(dY * dY + dX * dX);
             // Length 10 with r 2 gives (10-2)/2-1 = 3 inner points; short lines give none.
-            int count = (int)((dx - r) / r) - 1;
+            int count = (int)((length - r) / r) - 1;
             if (count > 0)
             {
                 double x1 = p1.X;
@@ -325,11 +325,11 @@ namespace BrareVo.Utils
                 }
                 else if (dY != 0)
                 {
-                    double newDx = dY / (count + 1);
+                    double newDy = dY / (count + 1);
                     for (var i = 1; i <= count; i++)
                     {
                         double newX = x1;
-                        double newY = y1 + newDx * i;
+                        double newY = y1 + newDy * i;
 
                         result.Add(new Point(newX, newY));
                     }
